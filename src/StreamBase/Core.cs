@@ -12,9 +12,8 @@ namespace StreamSuite.StreamBase
         public static void MoveFileStream ( string sSource, string sDest, bool bOverwrite )
         {
             bool bSourceNamed;
-            bool bDestNamed;
             string sSourcePath = _StreamPath ( sSource, out bSourceNamed );
-            string sDestPath = _StreamPath ( sDest, out bDestNamed );
+            string sDestPath = _StreamPath ( sDest, out _ );
 
             FileStream fsSource;
             try
