@@ -58,7 +58,7 @@ namespace StreamSuite.StreamMove
                         break;
                 }
             }
-            if ( ( sSourceStream == null || sDestStream == null ) )
+            if ( sSourceStream == null || sDestStream == null )
             {
                 _EchoUsage();
                 return ( 1 );
