@@ -133,30 +133,30 @@ namespace StreamSuite.StreamMove
         {
             Assembly assembly = Assembly.GetExecutingAssembly ();
             AssemblyName asmName = assembly.GetName ();
-            string s = asmName.Name;
-            string v =
+            string sName = asmName.Name;
+            string sVersion =
                 asmName.Version.Major.ToString () + "." +
                 asmName.Version.Minor.ToString ();
-            string n = Path.GetFileNameWithoutExtension ( assembly.Location );
-            string d = ( (AssemblyDescriptionAttribute)assembly.GetCustomAttributes (
+            string sFileName = Path.GetFileNameWithoutExtension ( assembly.Location );
+            string sDescription = ( (AssemblyDescriptionAttribute)assembly.GetCustomAttributes (
                 typeof ( AssemblyDescriptionAttribute ), false )[0] ).Description;
-            string c = ( (AssemblyCopyrightAttribute)assembly.GetCustomAttributes (
+            string sCopyright = ( (AssemblyCopyrightAttribute)assembly.GetCustomAttributes (
                 typeof ( AssemblyCopyrightAttribute ), false )[0] ).Copyright;
 
-            Console.WriteLine ( "{0} {1} {2,55}", s, v, c );
-            Console.WriteLine ( "{0}\n", d );
+            Console.WriteLine ( "{0} {1} {2,55}", sName, sVersion, sCopyright );
+            Console.WriteLine ( "{0}\n", sDescription );
 
             Console.WriteLine ( "Usage:" );
-            Console.WriteLine ( "\t{0} [<options>] <source file:stream> <dest file:stream>", n );
+            Console.WriteLine ( "\t{0} [<options>] <source file:stream> <dest file:stream>", sFileName );
             Console.WriteLine ();
             Console.WriteLine ( "Options:" );
             Console.WriteLine ( "\t-y  automatically confirm overwrite" );
             Console.WriteLine ();
             Console.WriteLine ( "Notes:" );
             Console.WriteLine ( "\tto specify the default stream, leave the stream name blank, e.g.:" );
-            Console.WriteLine ( "\t\t{0} data.txt:backup data.txt:", n );
+            Console.WriteLine ( "\t\t{0} data.txt:backup data.txt:", sFileName );
             Console.WriteLine ( "\tor:" );
-            Console.WriteLine ( "\t\t{0} data.txt data.txt:backup", n );
+            Console.WriteLine ( "\t\t{0} data.txt data.txt:backup", sFileName );
         }
     }
 }
