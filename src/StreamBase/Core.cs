@@ -11,8 +11,7 @@ namespace StreamSuite.StreamBase
         /// stream name is the default stream.
         public static void MoveFileStream ( string sSource, string sDest, bool bOverwrite )
         {
-            bool bSourceNamed;
-            string sSourcePath = _StreamPath ( sSource, out bSourceNamed );
+            string sSourcePath = _StreamPath ( sSource, out bool bSourceNamed );
             string sDestPath = _StreamPath ( sDest, out _ );
 
             FileStream fsSource;
